@@ -67,6 +67,17 @@ namespace ServicesSample
 		private System.Windows.Forms.TextBox txtLogPath;
 		private System.ComponentModel.Container components = null;
 
+		public ServicesSampleForm()
+		{
+			InitializeComponent();
+
+			m_Service = new APIClass();
+			m_Service.OnOperationMessage += new _IAPIEvents_OnOperationMessageEventHandler(OnOperationMessage);
+			m_Service.OnOperationComplete += new _IAPIEvents_OnOperationCompleteEventHandler(OnOperationComplete);
+
+			RetrieveUI();
+		}
+
 		void RetrieveUI()
 		{
 			// Load form information from the registry.
