@@ -85,11 +85,10 @@ static class FormDriver
 	}
 
 	/// <summary>
-	/// Closes the window as its Quit button does and shows a new one.
+	/// Closes the shown window as its Quit button does and shows a new one.
 	/// </summary>
 	public static T Reopen<T>(T form) where T : Form, new()
 	{
-		form.Show();
 		Click(form, "cmdQuit_Click");
 		Assert.True(form.IsDisposed);
 		T next = new T();

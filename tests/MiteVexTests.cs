@@ -65,7 +65,6 @@ public class MiteVexTests : IClassFixture<AutomationServiceFixture>, IDisposable
 
 		FormDriver.Click(m_Form, "btnStartOperation_Click");
 		Assert.Equal(new[] { "Operation cancelled successfully." }, FormDriver.Click(m_Form, "btnCancelOperation_Click"));
-
 	}
 
 	[Fact]
