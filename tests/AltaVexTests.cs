@@ -6,11 +6,13 @@ using Xunit;
 public class AltaVexTests
 {
 	[Fact]
-	public void RemovedHandlerIsUnadvisedAndTheOthersStillGetEvents()
+	public void RemovingBeforeAnyAddDoesNothingAndARemovedHandlerIsUnadvised()
 	{
 		using (new Control())
 		{
 			APIClass service = new APIClass();
+			service.OnOperationMessage -= (key, message) => { };
+			service.OnOperationComplete -= (key, status) => { };
 			List<string> removed = new List<string>(), kept = new List<string>();
 			int result = -1;
 			_IAPIEvents_OnOperationMessageEventHandler remove = (key, message) => removed.Add(message);

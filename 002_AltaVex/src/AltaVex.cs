@@ -92,6 +92,8 @@ namespace AltaVex
         {
             lock (this)
             {
+                if (m_aEventSinkHelpers == null)
+                    return;
                 // Count is taken before RemoveAt; the loop breaks right after removing, so the
                 // stale bound is never used to index.
                 int count = m_aEventSinkHelpers.Count;
@@ -110,8 +112,7 @@ namespace AltaVex
                         {
                             Marshal.ReleaseComObject(m_ConnectionPoint);
                             m_ConnectionPoint = null;
-                            // After this, removing with no handlers left would fail on the null
-                            // list until another add.
+                            // With the list null, a remove returns at once until another add.
                             m_aEventSinkHelpers = null;
                         }
                         break;
@@ -141,6 +142,8 @@ namespace AltaVex
             {
                 // Same pattern as remove_OnOperationMessage; both kinds share one list, so the
                 // connection closes only when no handler of either kind remains.
+                if (m_aEventSinkHelpers == null)
+                    return;
                 int count = m_aEventSinkHelpers.Count;
                 for (int index = 0; index < count; ++index)
                 {

@@ -535,8 +535,8 @@ namespace MiteVex
 				m_Service.Credentials = System.Net.CredentialCache.DefaultCredentials;
 				m_strServiceKey = m_Service.ConnectService(this.txtUserName.Text, this.txtPassword.Text);
 
-				// Set only after ConnectService returns; a failed logon leaves any earlier
-				// connection state unchanged.
+				// Set only after ConnectService returns; a failed logon clears it, as the Url
+				// already points at the new server.
 				m_bConnected = true;
 
 				// Success message
@@ -544,6 +544,7 @@ namespace MiteVex
 			}
 			catch (Exception ex)
 			{
+				m_bConnected = false;
 				MessageBox.Show("Caught exception while logging on:  " + ex.Message, m_APP_NAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			finally
