@@ -92,7 +92,7 @@ namespace AltaVex
         {
             lock (this)
             {
-                if (m_aEventSinkHelpers == null)
+                if (m_ConnectionPoint == null)
                     return;
                 // Count is taken before RemoveAt; the loop breaks right after removing, so the
                 // stale bound is never used to index.
@@ -112,7 +112,7 @@ namespace AltaVex
                         {
                             Marshal.ReleaseComObject(m_ConnectionPoint);
                             m_ConnectionPoint = null;
-                            // With the list null, a remove returns at once until another add.
+                            // A remove now returns at once until another add.
                             m_aEventSinkHelpers = null;
                         }
                         break;
@@ -142,7 +142,7 @@ namespace AltaVex
             {
                 // Same pattern as remove_OnOperationMessage; both kinds share one list, so the
                 // connection closes only when no handler of either kind remains.
-                if (m_aEventSinkHelpers == null)
+                if (m_ConnectionPoint == null)
                     return;
                 int count = m_aEventSinkHelpers.Count;
                 for (int index = 0; index < count; ++index)
