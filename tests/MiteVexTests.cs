@@ -27,18 +27,18 @@ public class MiteVexTests : IClassFixture<AutomationServiceFixture>, IDisposable
 	public void Logon()
 	{
 		FormDriver.Type(m_Form, "txtUserName", " ");
-		Assert.Equal(new[] { "Caught exception while logging on:  Logon refused: no user name." }, FormDriver.Click(m_Form, "cmdLogon_Click_1"));
+		Assert.Equal(new[] { "Caught exception while logging on:  Logon refused: no user name." }, FormDriver.Click(m_Form, "cmdLogon_Click"));
 		Assert.False(FormDriver.Field<bool>(m_Form, "m_bConnected"));
 
 		FormDriver.Type(m_Form, "txtUserName", "bob");
-		Assert.Equal(new[] { "Logon succeeded." }, FormDriver.Click(m_Form, "cmdLogon_Click_1"));
+		Assert.Equal(new[] { "Logon succeeded." }, FormDriver.Click(m_Form, "cmdLogon_Click"));
 	}
 
 	[Fact]
 	public void StartEachOperationTypeAndGetItsLog()
 	{
 		Assert.Equal(new[] { "Please Logon first." }, FormDriver.Click(m_Form, "btnStartOperation_Click"));
-		FormDriver.Click(m_Form, "cmdLogon_Click_1");
+		FormDriver.Click(m_Form, "cmdLogon_Click");
 		Assert.Equal(new[] { "Please start an operation first." }, FormDriver.Click(m_Form, "cmdGetLog_Click"));
 		FormDriver.Type(m_Form, "txtConfig", m_LogPath);
 		Assert.StartsWith("Caught exception while starting operation:  ", FormDriver.Click(m_Form, "btnStartOperation_Click")[0]);
@@ -60,7 +60,7 @@ public class MiteVexTests : IClassFixture<AutomationServiceFixture>, IDisposable
 	[Fact]
 	public void CancelOperation()
 	{
-		FormDriver.Click(m_Form, "cmdLogon_Click_1");
+		FormDriver.Click(m_Form, "cmdLogon_Click");
 		Assert.Equal(new[] { "Please start an operation first." }, FormDriver.Click(m_Form, "btnCancelOperation_Click"));
 
 		FormDriver.Click(m_Form, "btnStartOperation_Click");

@@ -191,7 +191,7 @@ namespace MiteVex
 			this.cmdLogon.Size = new System.Drawing.Size(96, 24);
 			this.cmdLogon.TabIndex = 19;
 			this.cmdLogon.Text = "Logon";
-			this.cmdLogon.Click += new System.EventHandler(this.cmdLogon_Click_1);
+			this.cmdLogon.Click += new System.EventHandler(this.cmdLogon_Click);
 			// 
 			// txtUserName
 			// 
@@ -520,7 +520,7 @@ namespace MiteVex
 			}
 		}
 
-		private void cmdLogon_Click_1(object sender, System.EventArgs e)
+		private void cmdLogon_Click(object sender, System.EventArgs e)
 		{			
 			Cursor.Current = Cursors.WaitCursor;
 
