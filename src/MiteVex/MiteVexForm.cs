@@ -416,22 +416,22 @@ namespace MiteVex
 					case 0:
 						// InnerXml of the whole document is sent, so an XML declaration in the
 						// file is included in the string.
-						m_strOpKey = m_Service.ExportModelData(m_strServiceKey, ((XmlNode)xmlDoc).InnerXml);
+						m_strOpKey = m_Service.ExportModelData(m_strServiceKey, xmlDoc.InnerXml);
 						break;
 					case 1:
-						m_strOpKey = m_Service.ImportModelData(m_strServiceKey, ((XmlNode)xmlDoc).InnerXml);
+						m_strOpKey = m_Service.ImportModelData(m_strServiceKey, xmlDoc.InnerXml);
 						break;
 					case 2:
-						m_strOpKey = m_Service.Calculate(m_strServiceKey, ((XmlNode)xmlDoc).InnerXml);
+						m_strOpKey = m_Service.Calculate(m_strServiceKey, xmlDoc.InnerXml);
 						break;
 					case 3:
-						m_strOpKey = m_Service.ExportReportData(m_strServiceKey, ((XmlNode)xmlDoc).InnerXml);
+						m_strOpKey = m_Service.ExportReportData(m_strServiceKey, xmlDoc.InnerXml);
 						break;
 					case 4:
-						m_strOpKey = m_Service.ValidateModel(m_strServiceKey, ((XmlNode)xmlDoc).InnerXml);
+						m_strOpKey = m_Service.ValidateModel(m_strServiceKey, xmlDoc.InnerXml);
 						break;
 					case 5:
-						m_strOpKey = m_Service.CopyModelData(m_strServiceKey, ((XmlNode)xmlDoc).InnerXml);
+						m_strOpKey = m_Service.CopyModelData(m_strServiceKey, xmlDoc.InnerXml);
 						break;
 				}
 
