@@ -43,30 +43,10 @@ namespace AltaVex
         private UCOMIConnectionPoint m_ConnectionPoint;
         private void Init()
         {
-            UCOMIConnectionPoint ppCP = null;
-            Guid gUID = new Guid(new byte[16]
-            {
-        209,
-        44,
-        242,
-        64,
-        38,
-        239,
-        30,
-        77,
-        174,
-        92,
-        207,
-        3,
-        162,
-        222,
-        168,
-        134
-            });
+            Guid guid = typeof(_IAPIEvents).GUID;
             // Connection is set up lazily on the first add, so no COM connection exists while
             // nobody listens.
-            m_ConnectionPointContainer.FindConnectionPoint(ref gUID, out ppCP);
-            m_ConnectionPoint = ppCP;
+            m_ConnectionPointContainer.FindConnectionPoint(ref guid, out m_ConnectionPoint);
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
 
@@ -77,12 +57,10 @@ namespace AltaVex
                 if (m_ConnectionPoint == null)
                     Init();
                 _IAPIEvents_SinkHelper sinkHelper = new _IAPIEvents_SinkHelper();
-                int pdwCookie = 0;
                 // Every handler gets its own Advise, so the component calls back once per
-                // registered handler.
-                m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
-                // The cookie must be kept because Unadvise needs it to cut this exact sink.
-                sinkHelper.m_dwCookie = pdwCookie;
+                // registered handler. The cookie is kept because Unadvise needs it to cut this
+                // exact sink.
+                m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                 sinkHelper.m_OnOperationMessageDelegate = value;
                 m_aEventSinkHelpers.Add(sinkHelper);
             }
@@ -128,9 +106,7 @@ namespace AltaVex
                 if (m_ConnectionPoint == null)
                     Init();
                 _IAPIEvents_SinkHelper sinkHelper = new _IAPIEvents_SinkHelper();
-                int pdwCookie = 0;
-                m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
-                sinkHelper.m_dwCookie = pdwCookie;
+                m_ConnectionPoint.Advise(sinkHelper, out sinkHelper.m_dwCookie);
                 sinkHelper.m_OnOperationCompleteDelegate = value;
                 m_aEventSinkHelpers.Add(sinkHelper);
             }
